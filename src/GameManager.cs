@@ -281,6 +281,7 @@ public class GameManager : MonoBehaviour
         {
             npc.currentRequest = ItemType.TennisBall;
         }
+        specialItem = npc.currentRequest;
         // The special request always asks for 8 items and gets no time limit here.
         npc.currentRequestCount = 8;
         npc.isSpecial = true;
