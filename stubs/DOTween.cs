@@ -16,21 +16,11 @@ namespace DG.Tweening
         private Ease ease = Ease.OutQuad;
         private Action onComplete;
 
-        public Tween SetEase(Ease ease)
-        {
-            this.ease = ease;
-            return this;
-        }
+        public Tween SetEase(Ease ease) { this.ease = ease; return this; }
 
-        public Tween OnComplete(Action action)
-        {
-            onComplete = action;
-            return this;
-        }
+        public Tween OnComplete(Action action) { onComplete = action; return this; }
 
-        /// <summary>
-        /// Moves the value to where it stands at elapsed; at the end fires OnComplete once.
-        /// </summary>
+        // Moves the value to where it stands at elapsed; at the end fires OnComplete once.
         internal void Advance(float seconds)
         {
             elapsed = Math.Min(duration, elapsed + seconds);
@@ -80,9 +70,7 @@ namespace DG.Tweening
             }
         }
 
-        /// <summary>
-        /// Ends the target's running tweens at their end values.
-        /// </summary>
+        // Ends the target's running tweens at their end values.
         public static void DOComplete(this Component target)
         {
             foreach (Tween tween in tweens.Where(t => t.target == target).ToList()) { tween.Advance(tween.duration); }

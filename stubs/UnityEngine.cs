@@ -22,9 +22,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => Instantiate(original, position, rotation, null);
 
-        /// <summary>
-        /// Copies the original's hierarchy; references that lead inside it point at the copies.
-        /// </summary>
+        // Copies the original's hierarchy; references that lead inside it point at the copies.
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
@@ -51,9 +49,7 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        /// <summary>
-        /// Destroyed at the end of the frame, as in Unity.
-        /// </summary>
+        // Destroyed at the end of the frame, as in Unity.
         public static void Destroy(Object obj) => Host.destroying.Add((GameObject)obj);
 
         public static void DontDestroyOnLoad(Object target) => (target as GameObject ?? ((Component)target).gameObject).kept = true;
@@ -114,9 +110,7 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
     }
 
-    /// <summary>
-    /// Positions follow the parent's position; rotation and scale are not passed on to children.
-    /// </summary>
+    // Positions follow the parent's; rotation and scale are not passed on to children.
     public class Transform : Component
     {
         private Vector3 localPosition;
@@ -156,9 +150,7 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(i => i.target == this && i.method == methodName);
     }
 
-    /// <summary>
-    /// The host's side: the player loop and scene loading that the engine does.
-    /// </summary>
+    // The host's side: the player loop and scene loading that the engine does.
     public static class Host
     {
         internal static readonly List<GameObject> roots = new List<GameObject>();
@@ -166,9 +158,7 @@ namespace UnityEngine
         internal static readonly List<(MonoBehaviour target, string method, float due)> invokes = new List<(MonoBehaviour, string, float)>();
         internal static bool building;
 
-        /// <summary>
-        /// Ends whatever world there was and loads the named scene in one frame.
-        /// </summary>
+        // Ends whatever world there was and loads the named scene in one frame.
         public static void Start(string scene)
         {
             foreach (GameObject root in roots.ToArray()) { MarkDestroyed(root); }
@@ -255,9 +245,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// Builds a scene's objects, then wakes the active ones, as a loaded scene does.
-        /// </summary>
+        // Builds a scene's objects, then wakes the active ones, as a loaded scene does.
         internal static void Build(Action builder)
         {
             var before = roots.ToList();
@@ -267,9 +255,7 @@ namespace UnityEngine
             foreach (GameObject root in roots.Except(before).ToList().Where(r => r.activeSelf)) { Activate(root); }
         }
 
-        /// <summary>
-        /// Takes an object the host built out of the scene: it is an asset that only its copies run.
-        /// </summary>
+        // Takes a built object out of the scene: an asset that only its copies run.
         public static GameObject Prefab(GameObject go)
         {
             roots.Remove(go);
@@ -350,9 +336,7 @@ namespace UnityEngine
         public Material[] sharedMaterials = new Material[0];
         private bool ownCopies;
 
-        /// <summary>
-        /// The first read gives this renderer its own copies, so changing them leaves other objects alone.
-        /// </summary>
+        // The first read gives this renderer its own copies, so other objects keep their colours.
         public Material[] materials
         {
             get
@@ -370,12 +354,8 @@ namespace UnityEngine
         public Vector3 velocity;
         public bool isKinematic;
         public bool useGravity = true;
-        public float mass = 1f;
 
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            velocity += mode == ForceMode.Impulse ? force / mass : force * Time.deltaTime / mass;
-        }
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += mode == ForceMode.Impulse ? force : force * Time.deltaTime;
     }
 
     public class BoxCollider : Component
@@ -396,9 +376,7 @@ namespace UnityEngine
 
     public class Canvas : Component
     {
-        /// <summary>
-        /// Nothing is drawn here, so there is no layout to bring up to date.
-        /// </summary>
+        // Nothing is drawn, so there is no layout to bring up to date.
         public static void ForceUpdateCanvases() { }
     }
 
@@ -413,9 +391,7 @@ namespace UnityEngine
     {
         public static bool queriesHitTriggers = true;
 
-        /// <summary>
-        /// The nearest enabled box of an active object in the mask's layers that the ray meets.
-        /// </summary>
+        // The nearest enabled box of an active object in the mask's layers that the ray meets.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
@@ -494,9 +470,7 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    /// <summary>
-    /// GameManager imports this namespace; nothing of it is drawn here.
-    /// </summary>
+    // GameManager imports this namespace and uses none of it.
     public class Image : Component { }
 }
 
@@ -506,15 +480,11 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        /// <summary>
-        /// What the engine reads from a scene file: the host registers a builder under each name.
-        /// </summary>
+        // What the engine reads from the scene files: the host registers a builder under each name.
         public static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         private static string pending;
 
-        /// <summary>
-        /// Loads at the end of the frame; objects kept by DontDestroyOnLoad stay.
-        /// </summary>
+        // Loads at the end of the frame; objects kept by DontDestroyOnLoad stay.
         public static void LoadSceneAsync(string sceneName, LoadSceneMode mode) => pending = sceneName;
 
         internal static void LoadPending()

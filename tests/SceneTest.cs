@@ -7,9 +7,7 @@ using Xunit;
 // The stand-in engine is one static world, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>
-/// Runs the example's scenes on the stand-in host; the console is the screen.
-/// </summary>
+// Runs the example's scenes on the stand-in host; the console is the screen.
 public abstract class SceneTest
 {
     private readonly StringWriter screen = new StringWriter();
@@ -24,9 +22,7 @@ public abstract class SceneTest
         Host.Step(2);
     }
 
-    /// <summary>
-    /// What the screen printed since the last call.
-    /// </summary>
+    // What the screen printed since the last call.
     protected string Shown()
     {
         string text = screen.ToString();

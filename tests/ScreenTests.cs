@@ -9,14 +9,14 @@ public class ScreenTests : SceneTest
     {
         Load("Title");
         Press("Interact");
-        Assert.Equal("Scene: Title\n", Shown().Replace("\r", ""));
+        Assert.Equal("Scene: Title\n", Shown());
 
         Wait(1f);
         TextMeshProUGUI loading = GameObject.Find("Loading").GetComponent<TextMeshProUGUI>();
         Press("Shuffle");
         // TeleType starts its reveal over; Main loads at the end of the frame.
         Assert.True(loading.maxVisibleCharacters < loading.text.Length);
-        Assert.Contains("Loading: L O A D I N G . . .\nScene: Main", Shown().Replace("\r", ""));
+        Assert.Contains("Loading: L O A D I N G . . .\nScene: Main", Shown());
         Host.Step(2);
         Assert.Equal(3, manager.npcs.Length);
     }
