@@ -347,7 +347,7 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force, Impulse }
+    public enum ForceMode { Impulse }
 
     public class Rigidbody : Component
     {
@@ -355,7 +355,8 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useGravity = true;
 
-        public void AddForce(Vector3 force, ForceMode mode) => velocity += mode == ForceMode.Impulse ? force : force * Time.deltaTime;
+        // Mass 1: an impulse adds straight to the velocity.
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
     }
 
     public class BoxCollider : Component
@@ -476,7 +477,7 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {
