@@ -436,7 +436,7 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// An NPC counts as fillable when the inventory holds at least its requested count of its item;
-    /// cleared requests (count 0) count too if the item is held.
+    /// cleared requests (count 0) never count.
     /// </summary>
     private void CountOwned()
     {
@@ -445,7 +445,7 @@ public class GameManager : MonoBehaviour
         {
             NPCController npc = npcObj.GetComponent<NPCController>();
             npc.itemsOwned = false;
-            if (items.Contains(npc.currentRequest) && items.FindAll(i => i.Equals(npc.currentRequest)).Count >= npc.currentRequestCount)
+            if (npc.currentRequestCount != 0 && items.Contains(npc.currentRequest) && items.FindAll(i => i.Equals(npc.currentRequest)).Count >= npc.currentRequestCount)
             {
                 npc.itemsOwned = true;
                 totalOwned++;
@@ -508,6 +508,10 @@ public class GameManager : MonoBehaviour
         npcs[tradingWithNPC].GetComponent<NPCController>().itemRequesting.transform.parent.gameObject.SetActive(false);
         npcs[tradingWithNPC].GetComponent<NPCController>().itemRequesting.activeItem.SetActive(false);
         npcs[tradingWithNPC].GetComponent<NPCController>().itemRequesting.activeItem = null;
+
+        // Reassess trade requests, so the next request stays tradeable
+        CountOwned();
+
         string[] possibleEndings = new string[]{
                                         "Yikes! I guess I took too long.",
                                         "Shoot, I should have been faster.",

@@ -117,5 +117,14 @@ public class TradeTests : SceneTest
         Wait(0.55f);
         Assert.Equal((2, 0), (Npc(1).attempts, Npc(1).currentRequestCount));
         Assert.False(Npc(1).itemRequesting.transform.parent.gameObject.activeSelf);
+
+        // With nothing left to fill, the next timed-out NPC asks for what the player holds.
+        manager.items.RemoveRange(1, 4);
+        manager.tradingWithNPC = 2;
+        Npc(2).timeRemaining = 0.1f;
+        Wait(0.2f);
+        manager.HideMinorDialogue();
+        Wait(0.55f);
+        Assert.Equal((1, 1), (Npc(2).currentRequestCount, manager.totalOwned));
     }
 }
