@@ -14,9 +14,10 @@ public class MatchFOV : MonoBehaviour
         cameraToMatch = transform.parent.GetComponent<Camera>();
     }
     /// <summary>
-    /// Copies the parent camera's FOV every physics step so both cameras keep the same view.
+    /// Copies the parent camera's FOV every frame, after any Update changed it, so both cameras keep
+    /// the same view.
     /// </summary>
-    void FixedUpdate()
+    void LateUpdate()
     {
         thisCamera.fieldOfView = cameraToMatch.fieldOfView;
     }

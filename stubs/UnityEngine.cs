@@ -176,9 +176,9 @@ namespace UnityEngine
             {
                 Time.frameCount++;
                 Time.time += Time.deltaTime;
-                foreach (MonoBehaviour b in Running(true)) { Call(b, "FixedUpdate"); }
                 foreach (MonoBehaviour b in Running(false)) { b.started = true; Call(b, "Start"); }
                 foreach (MonoBehaviour b in Running(true)) { Call(b, "Update"); }
+                foreach (MonoBehaviour b in Running(true)) { Call(b, "LateUpdate"); }
                 foreach (var due in invokes.Where(v => v.due <= Time.time + 0.0001f).ToList())
                 {
                     // An earlier call may have cancelled this one.
