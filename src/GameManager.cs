@@ -245,8 +245,8 @@ public class GameManager : MonoBehaviour
     {
         if (checkCount) { CountOwned(); }
         // With no request the player can currently fill, this one is built from the inventory so
-        // at least one trade stays possible.
-        if (totalOwned == 0)
+        // at least one trade stays possible; that needs a held item other than the special one.
+        if (totalOwned == 0 && items.Exists(i => i != specialItem))
         {
             // Make this guaranteed to be tradeable, and make it so we can not assign more than is in the inventory
             ItemType itemToAssign = items[UnityEngine.Random.Range(0, items.Count)];

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +28,12 @@ public class TradeTests : SceneTest
             Assert.NotEqual(ItemType.TennisBall, Npc(1).currentRequest);
             Assert.InRange(Npc(1).currentRequestCount, 1, 5);
         }
+
+        // Holding only the special item, the request comes from the stages instead.
+        manager.items.RemoveAll(i => i != ItemType.Yarn);
+        manager.totalOwned = 0;
+        Assert.True(Task.Run(() => manager.AssignTradeRequest(Npc(1))).Wait(1000));
+        Assert.Equal(0, manager.totalOwned);
     }
 
     [Fact]
